@@ -64,10 +64,10 @@ namespace SBR2Lodge
             try
             {
                 InstanceLogger.InstanceLog.Info("Loading Attachment files from: ");
-                // The AttachmentProps entry is a folder, and GetFiles does not list folders, so
-                // only data files are counted here. There must be at least as many data files as
-                // props files, or files[i] throws.
-                List<String> files = Directory.GetFiles(_attachmentRootFolder + Path.DirectorySeparatorChar).OrderBy(a => a).ToList();
+                // Only data files are counted here: GetFiles does not list the AttachmentProps
+                // folder, and request.props is left out with the other .props files. There must be
+                // at least as many data files as props files, or files[i] throws.
+                List<String> files = Directory.GetFiles(_attachmentRootFolder + Path.DirectorySeparatorChar).Where(a => !a.EndsWith(".props")).OrderBy(a => a).ToList();
 
                 List<string> files1 = Directory.GetFiles(propertiesFile, "*.props").OrderBy(a => a).ToList();
 
@@ -144,8 +144,7 @@ namespace SBR2Lodge
             // This is the same folder as attachmentPathFolder; record props files and data files
             // sit side by side.
             string attachmentProperties = _attachmentRootFolder + Path.DirectorySeparatorChar + "BBRPData" + Path.DirectorySeparatorChar;
-            // tmp.dat is created inside the data folder. A later run would pick it up in the
-            // GetFiles listing and shift the file pairing.
+            // tmp.dat is created inside the data folder, so the records' listing leaves it out.
             string tempFile = attachmentPathFolder + "tmp.dat";
 
             try
@@ -164,11 +163,10 @@ namespace SBR2Lodge
                 else
                 {
 
-                    attachmentFiles = Directory.GetFiles(attachmentPathFolder).OrderBy(a => a).ToList();
+                    attachmentFiles = Directory.GetFiles(attachmentPathFolder).Where(a => !a.EndsWith(".props") && a != tempFile).OrderBy(a => a).ToList();
 
                     // Record props files are paired by sorted position with attachmentFiles, which
-                    // also lists the .props files themselves. The index therefore needs to match
-                    // the layout of the folder.
+                    // lists the data files alone.
                     List<String> propFiles = Directory.GetFiles(attachmentProperties, "*.props").OrderBy(a => a).ToList();
 
                     // Falls back to a RecordDelimiter subfolder for the props files when none sit

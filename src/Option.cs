@@ -67,15 +67,15 @@ namespace SBR2Lodge
         public static void PrintUsage()
         {
             StringBuilder usage = new StringBuilder();
-            // Each option is printed as "flag <flag>", wrapped in brackets when it is optional;
-            // Substring(0) returns the flag unchanged.
+            // Each option is printed as "flag <flag without its dash>", wrapped in brackets when it
+            // is optional.
             usage.Append(System.Environment.NewLine + "usage: ReferenceClient_0_5" + System.Environment.NewLine);
 
             foreach (Option option in Values)
             {
                 usage.Append((option.isRequired() ? " " : " [") +
                         option.getOptionFlag() + " <" +
-                        option.getOptionFlag().Substring(0) + ">" +
+                        option.getOptionFlag().Substring(1) + ">" +
                         (option.isRequired() ? "" : "]"));
             }
 

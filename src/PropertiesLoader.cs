@@ -77,8 +77,7 @@ namespace SBR2Lodge
             else
             {
                 // A missing file is created empty and the loader keeps no properties.
-                // File.Create's stream is never closed, so the file stays open.
-                File.Create(filename);
+                File.Create(filename).Dispose();
             }
         }
 

@@ -86,8 +86,7 @@ namespace SBR2Lodge
         }
 
         /// <summary>
-        /// Every remaining property is set on the message. Msg is overwritten on each pass, so only
-        /// the last property is logged.
+        /// Every remaining property is set on the message, and a line for each is added to Msg.
         /// </summary>
         public void SetRequestProperties(ref String Msg)
         {
@@ -99,7 +98,7 @@ namespace SBR2Lodge
             {
                 String propertyVal = propsLoader.GetPropertyValue(aProperty);
                 requestUserMessage.SetMessageProperty(aProperty, propertyVal);
-                Msg = ("Setting request property: " + aProperty + "=" + propertyVal + Environment.NewLine);
+                Msg += ("Setting request property: " + aProperty + "=" + propertyVal + Environment.NewLine);
             }
         }
 
