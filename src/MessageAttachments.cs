@@ -96,12 +96,12 @@ namespace SBR2Lodge
                     requestUserMessage.AddAttachmentPart(attachmentPart);
                 }
             }
-            catch (IOException)
+            catch (IOException ex)
             {
-                // Only IOException is wrapped here. A missing folder throws
-                // DirectoryNotFoundException, which derives from IOException, so it also arrives
-                // as ArgumentNullException.
-                throw new ArgumentNullException("Error when trying to list Property/Attachment files");
+                // Only IOException is wrapped here, with its message and the original kept as the
+                // inner exception. A missing folder throws DirectoryNotFoundException, which
+                // derives from IOException.
+                throw new IOException("Error when trying to list Property/Attachment files: " + ex.Message, ex);
             }
         }
 
@@ -144,7 +144,7 @@ namespace SBR2Lodge
             // This is the same folder as attachmentPathFolder; record props files and data files
             // sit side by side.
             string attachmentProperties = _attachmentRootFolder + Path.DirectorySeparatorChar + "BBRPData" + Path.DirectorySeparatorChar;
-            // tmp.dat is created inside the data folder, so the records' listing leaves it out.
+            // tmp.dat is created inside the data folder, so the data files' listings leave it out.
             string tempFile = attachmentPathFolder + "tmp.dat";
 
             try
@@ -152,7 +152,7 @@ namespace SBR2Lodge
                 List<String> attachmentFiles;
                 if (isTaxPayerPriorYear)
                 {
-                    attachmentFiles = Directory.GetFiles(attachmentPathFolder).OrderBy(a => a).ToList();
+                    attachmentFiles = Directory.GetFiles(attachmentPathFolder).Where(a => a != tempFile).OrderBy(a => a).ToList();
 
                     // Only a log entry; the first file by name is still sent. An empty folder
                     // throws when the list is indexed.
@@ -242,9 +242,9 @@ namespace SBR2Lodge
             }
             catch (Exception ex)
             {
-                // Every failure is rewrapped as a plain Exception carrying only the message, so
-                // the original exception type and stack trace are lost.
-                throw new Exception("Error when trying to list Property/Attachment files: " + ex.Message);
+                // Every failure is rewrapped as a plain Exception carrying its message, with the
+                // original kept as the inner exception.
+                throw new Exception("Error when trying to list Property/Attachment files: " + ex.Message, ex);
             }
 
         }

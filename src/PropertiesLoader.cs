@@ -110,8 +110,9 @@ namespace SBR2Lodge
 
                         // One pair of matching outer quotes is removed. For example, "\"x\"" gives
                         // x, while a lone quote character is left as it is.
-                        if ((value.StartsWith("\"") && value.EndsWith("\"")) ||
-                            (value.StartsWith("'") && value.EndsWith("'")))
+                        if (value.Length > 1 &&
+                            ((value.StartsWith("\"") && value.EndsWith("\"")) ||
+                            (value.StartsWith("'") && value.EndsWith("'"))))
                         {
                             value = value.Substring(1, value.Length - 2);
                         }
@@ -128,8 +129,9 @@ namespace SBR2Lodge
             }
             catch (Exception ex)
             {
-                // Any read error is reported as ArgumentNullException with the original message.
-                throw new ArgumentNullException("Error when trying to load Properties file:" + ex.Message);
+                // Any read error is reported with the original message and kept as the inner
+                // exception.
+                throw new Exception("Error when trying to load Properties file:" + ex.Message, ex);
             }
         }
 

@@ -63,7 +63,8 @@ namespace SBR2Lodge.Tests
         {
             Request("els");
             Bundle("els", "text/plain", "ELS\\ Approval\\ Number=12345\n");
-            Write("els/BBRPData/return.dat", "prior year return");
+            Write("els/BBRPData/upload.dat", "prior year return");
+            Write("els/BBRPData/tmp.dat", "bundle left by an earlier run");
 
             Assert.Equal(0, Lodge("push.profile", "els"));
 
