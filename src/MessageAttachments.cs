@@ -59,7 +59,7 @@ namespace SBR2Lodge
         public void AssembleSrpRequest(RequestUserMessage requestUserMessage)
         {
 
-            string propertiesFile = _attachmentRootFolder + Path.DirectorySeparatorChar + "AttachmentProps";
+            string propertiesFolder = _attachmentRootFolder + Path.DirectorySeparatorChar + "AttachmentProps";
 
             try
             {
@@ -69,11 +69,11 @@ namespace SBR2Lodge
                 // at least as many data files as props files, or files[i] throws.
                 List<String> files = Directory.GetFiles(_attachmentRootFolder + Path.DirectorySeparatorChar).Where(a => !a.EndsWith(".props")).OrderBy(a => a).ToList();
 
-                List<string> files1 = Directory.GetFiles(propertiesFile, "*.props").OrderBy(a => a).ToList();
+                List<string> propFiles = Directory.GetFiles(propertiesFolder, "*.props").OrderBy(a => a).ToList();
 
-                for (int i = 0; i < files1.Count; i++)
+                for (int i = 0; i < propFiles.Count; i++)
                 {
-                    PropertiesLoader props = new PropertiesLoader(files1[i]);
+                    PropertiesLoader props = new PropertiesLoader(propFiles[i]);
                     InstanceLogger.InstanceLog.Info("Building attachment part.");
                     RequestPart attachmentPart = requestUserMessage.CreatePart();
                     attachmentPart.SetContentID(props.GetPropertyValue("ContentID"));
@@ -191,15 +191,15 @@ namespace SBR2Lodge
 
                             tw.Write("<Record_Delimiter ");
 
-                            PropertiesLoader props1 = new PropertiesLoader(propFiles[i]);
+                            PropertiesLoader recordProps = new PropertiesLoader(propFiles[i]);
 
-                            List<string> fileProps = props1.GetPropertyNames(null);
+                            List<string> fileProps = recordProps.GetPropertyNames(null);
                             bool bin = false;
 
                             for (int j = 0, size = fileProps.Count; j < size; j++)
                             {
                                 string key = fileProps[j];
-                                string value = props1.GetPropertyValue(fileProps[j]);
+                                string value = recordProps.GetPropertyValue(fileProps[j]);
 
                                 // A DocumentType of BINARY, in any case, makes the record content
                                 // Base64 text; otherwise the file is copied in as text.
