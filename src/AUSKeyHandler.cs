@@ -63,8 +63,8 @@ namespace SBR2Lodge
                 // Elapsed time since the file was last written. With a setting of 3600000, a file
                 // written 30 minutes ago (1800000 ms) is reused, and one written 2 hours ago is
                 // not.
-                double TokenValidTime = (now - lastModifiedTime).TotalMilliseconds;
-                if (TokenValidTime < refreshtime_ms)
+                double tokenAge_ms = (now - lastModifiedTime).TotalMilliseconds;
+                if (tokenAge_ms < refreshtime_ms)
                 {
                     tokenReused = Utils.ReadFile2String(tokenFilePath);
                 }
